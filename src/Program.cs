@@ -23,7 +23,7 @@ static class Program
         LogService.Instance.CurrentLevel = config.LogLevel;
         LocalizationService.Instance.Initialize(config.Language);
 
-        if (LogService.Instance.CurrentLevel != LogLevel.None)
+        if (LogService.Instance.CurrentLevel != LogLevel.Off)
         {
             LogService.Instance.Info("GarreNia Client started", "Main");
             LogService.Instance.Info($"Arguments: {string.Join(", ", args)}", "Main");

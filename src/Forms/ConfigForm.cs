@@ -287,7 +287,7 @@ public partial class ConfigForm : Form
         // Create config
         string serverUrl = txtServerUrl.Visible
             ? txtServerUrl.Text.Trim()
-            : "https://app.upload-service.example";
+            : "https://app.garrenia.example";
 
         var config = new Models.AppConfig
         {

@@ -207,7 +207,6 @@ partial class LoginForm
         this.txtEmail.Dock = System.Windows.Forms.DockStyle.Fill;
         this.txtEmail.Margin = new System.Windows.Forms.Padding(0, 0, 0, 6);
         this.txtEmail.Name = "txtEmail";
-        this.txtEmail.PlaceholderText = "your@email.com";
         this.txtEmail.Size = new System.Drawing.Size(340, 23);
         this.txtEmail.TabIndex = 2;
         this.txtEmail.KeyDown += new System.Windows.Forms.KeyEventHandler(this.TxtEmail_KeyDown);
@@ -307,7 +306,6 @@ partial class LoginForm
         this.txtApiKey.Dock = System.Windows.Forms.DockStyle.Fill;
         this.txtApiKey.Margin = new System.Windows.Forms.Padding(0, 0, 0, 6);
         this.txtApiKey.Name = "txtApiKey";
-        this.txtApiKey.PlaceholderText = "fld_...";
         this.txtApiKey.Size = new System.Drawing.Size(340, 23);
         this.txtApiKey.TabIndex = 1;
         this.txtApiKey.KeyDown += new System.Windows.Forms.KeyEventHandler(this.TxtApiKey_KeyDown);

@@ -39,12 +39,10 @@ public partial class LoginForm : Form
         btnMicrosoft.Text = loc.GetString("Forms.LoginForm.MicrosoftButton");
         lblOr.Text = loc.GetString("Common.Or");
         lblEmail.Text = loc.GetString("Forms.LoginForm.EmailLabel");
-        txtEmail.PlaceholderText = loc.GetString("Forms.LoginForm.EmailPlaceholder");
         lblPassword.Text = loc.GetString("Forms.LoginForm.PasswordLabel");
         btnSignIn.Text = loc.GetString("Forms.LoginForm.SignInButton");
         lnkApiKey.Text = loc.GetString("Forms.LoginForm.ApiKeyLink");
         lblApiKey.Text = loc.GetString("Forms.LoginForm.ApiKeyLabel");
-        txtApiKey.PlaceholderText = loc.GetString("Forms.LoginForm.ApiKeyPlaceholder");
         btnConnect.Text = loc.GetString("Forms.LoginForm.ConnectButton");
         lblApiKeyHelp.Text = loc.GetString("Forms.LoginForm.ApiKeyHelp");
         lnkAdvanced.Text = loc.GetString("Forms.LoginForm.AdvancedLink");
@@ -369,9 +367,9 @@ public partial class LoginForm : Form
             // The environment override applies only in developer mode. If the variable is unset,
             // the production URL is used.
             return Environment.GetEnvironmentVariable("GARRENIA_SERVER")
-                ?? "https://app.sharehub.example";
+                ?? "https://app.garrenia.example";
         }
-        return "https://app.sharehub.example";
+        return "https://app.garrenia.example";
     }
 
     private void SaveConfigAndFinish(string serverUrl, string apiKey, string tenantName, string userName)

@@ -39,7 +39,7 @@ public partial class UploadProgressForm : Form
         this.Icon = AppResources.AppIcon;
         lblFileName.Text = Path.GetFileName(_filePath);
         // With logging set to None there is nothing to show, so the toggle is hidden.
-        btnToggleLog.Visible = _logService.CurrentLevel != LogLevel.None;
+        btnToggleLog.Visible = _logService.CurrentLevel != LogLevel.Off;
         
         // Subscribe to log events
         _logService.LogEntryAdded += OnLogEntryAdded;
@@ -199,8 +199,8 @@ public partial class UploadProgressForm : Form
                     progress,
                     _cts.Token,
                     isCompressed ? originalFileSize : null,
-                    wasCompressed: isCompressed,
-                    originalFilename: isCompressed ? Path.GetFileName(_filePath) : null,
+                    isCompressed: isCompressed,
+                    originalFileName: isCompressed ? Path.GetFileName(_filePath) : null,
                     config.RequireAccessCode,
                     config.AccessPassword,
                     config.MaxDownloads);

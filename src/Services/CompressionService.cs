@@ -55,7 +55,7 @@ public static class CompressionService
         var totalBytes = fileInfo.Length;
         long bytesProcessed = 0;
 
-        await using var inputStream = new FileStream(
+        using var inputStream = new FileStream(
             filePath,
             FileMode.Open,
             FileAccess.Read,
@@ -63,7 +63,7 @@ public static class CompressionService
             BufferSize,
             FileOptions.SequentialScan | FileOptions.Asynchronous);
 
-        await using var outputStream = new FileStream(
+        using var outputStream = new FileStream(
             tempPath,
             FileMode.Create,
             FileAccess.Write,
@@ -71,7 +71,7 @@ public static class CompressionService
             BufferSize,
             FileOptions.Asynchronous);
 
-        await using var compressionStream = new CompressionStream(outputStream, CompressionLevel);
+        using var compressionStream = new CompressionStream(outputStream, CompressionLevel);
 
         var buffer = new byte[BufferSize];
         int bytesRead;

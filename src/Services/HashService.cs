@@ -21,7 +21,7 @@ public class HashService
     public async Task<string> ComputeSha256Async(string filePath, IProgress<long>? progress = null, CancellationToken cancellationToken = default)
     {
         using var sha256 = SHA256.Create();
-        await using var stream = new FileStream(
+        using var stream = new FileStream(
             filePath, 
             FileMode.Open, 
             FileAccess.Read, 

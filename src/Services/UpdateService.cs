@@ -96,8 +96,8 @@ public class UpdateService : IDisposable
         var buffer = new byte[81920];
         long totalRead = 0;
 
-        await using var contentStream = await response.Content.ReadAsStreamAsync(cancellationToken);
-        await using var fileStream = new FileStream(destinationPath, FileMode.Create, FileAccess.Write, FileShare.None, 81920, true);
+        using var contentStream = await response.Content.ReadAsStreamAsync(cancellationToken);
+        using var fileStream = new FileStream(destinationPath, FileMode.Create, FileAccess.Write, FileShare.None, 81920, true);
 
         int bytesRead;
         while ((bytesRead = await contentStream.ReadAsync(buffer, cancellationToken)) > 0)

@@ -23,15 +23,9 @@ public class UploadService : IDisposable
     public UploadService()
     {
         var version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version?.ToString(3) ?? "1.0.0";
-        var handler = new SocketsHttpHandler
-        {
-            EnableMultipleHttp2Connections = true
-        };
-        _httpClient = new HttpClient(handler)
+        _httpClient = new HttpClient
         {
             Timeout = TimeSpan.FromHours(2), // Long timeout for large uploads
-            DefaultRequestVersion = HttpVersion.Version30,
-            DefaultVersionPolicy = HttpVersionPolicy.RequestVersionOrLower
         };
         _httpClient.DefaultRequestHeaders.UserAgent.ParseAdd("GarreNia-Windows/" + version);
         
@@ -331,7 +325,7 @@ public class UploadService : IDisposable
             var chunkIndex = 0;
             var buffer = new byte[ChunkSize];
 
-            await using var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read, 81920, FileOptions.SequentialScan | FileOptions.Asynchronous);
+            using var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read, 81920, FileOptions.SequentialScan | FileOptions.Asynchronous);
 
             while (totalSent < fileInfo.Length)
             {
@@ -350,7 +344,7 @@ public class UploadService : IDisposable
                         var chunkContent = new ByteArrayContent(buffer, 0, bytesRead);
                         chunkContent.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
 
-                        var chunkRequest = new HttpRequestMessage(HttpMethod.Patch, $"{baseUrl}/api/upload/{sessionId}?index={chunkIndex}")
+                        var chunkRequest = new HttpRequestMessage(new HttpMethod("PATCH"), $"{baseUrl}/api/upload/{sessionId}?index={chunkIndex}")
                         {
                             Content = chunkContent
                         };

@@ -59,6 +59,8 @@ static class Program
         }
 
         // Background update check (non-blocking, respects 24h cooldown)
+        // Its continuation comes back to this UI thread, whose windows below pump its messages.
+        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         CheckForUpdates(config, configService);
 
         // If no file provided, show config window
@@ -174,7 +176,11 @@ static class Program
                 }
 
                 // Process setup token
-                ProcessSetupToken(token, server, tenant, configService);
+                // The message loop keeps the program up until the exchange and its message box end.
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                ProcessSetupToken(token, server, tenant, configService)
+                    .ContinueWith(_ => Application.ExitThread(), TaskScheduler.FromCurrentSynchronizationContext());
+                Application.Run();
             }
             else
             {
@@ -245,6 +251,9 @@ static class Program
             {
                 config.SkippedVersion = result.LatestVersion; // remember what we installed
                 configService.Save(config);
+                // The updater replaces this program once it has exited; under Mono the dialog's
+                // Application.Exit ends only the dialog's own loop, not the window's under it.
+                Environment.Exit(0);
             }
             else if (dialog.UserSkippedVersion)
             {
@@ -269,7 +278,7 @@ static class Program
     /// Process setup token from protocol URL
     /// Exchanges token for API key and saves config
     /// </summary>
-    private static async void ProcessSetupToken(string token, string serverUrl, string? preferredTenantOid, ConfigService configService)
+    private static async Task ProcessSetupToken(string token, string serverUrl, string? preferredTenantOid, ConfigService configService)
     {
         using var loginService = new LoginService();
         

@@ -93,7 +93,7 @@ partial class ConfigForm
         tableLayoutMain.Controls.Add(grpConnection, 0, 0);
         tableLayoutMain.Controls.Add(grpOptions, 0, 1);
         tableLayoutMain.Controls.Add(tableLayoutButtons, 0, 2);
-        tableLayoutMain.Dock = DockStyle.Top;
+        tableLayoutMain.Dock = DockStyle.Fill;
         tableLayoutMain.Name = "tableLayoutMain";
         tableLayoutMain.Padding = new Padding(12, 12, 12, 12);
         tableLayoutMain.RowCount = 3;
@@ -125,7 +125,7 @@ partial class ConfigForm
         tableLayoutConnection.Controls.Add(txtServerUrl, 0, 1);
         tableLayoutConnection.Controls.Add(lblApiKey, 0, 2);
         tableLayoutConnection.Controls.Add(txtApiKey, 0, 3);
-        tableLayoutConnection.Dock = DockStyle.Fill;
+        tableLayoutConnection.Dock = DockStyle.Top;
         tableLayoutConnection.Name = "tableLayoutConnection";
         tableLayoutConnection.RowCount = 4;
         tableLayoutConnection.RowStyles.Add(new RowStyle(SizeType.AutoSize));
@@ -194,7 +194,7 @@ partial class ConfigForm
         tableLayoutOptions.Controls.Add(chkCompressBeforeUpload, 0, 7);
         tableLayoutOptions.Controls.Add(panelLanguage, 0, 8);
         tableLayoutOptions.Controls.Add(panelLogLevel, 0, 9);
-        tableLayoutOptions.Dock = DockStyle.Fill;
+        tableLayoutOptions.Dock = DockStyle.Top;
         tableLayoutOptions.Name = "tableLayoutOptions";
         tableLayoutOptions.RowCount = 10;
         for (int row = 0; row < 10; row++)
@@ -451,9 +451,9 @@ partial class ConfigForm
         // 
         AutoScaleDimensions = new SizeF(7F, 15F);
         AutoScaleMode = AutoScaleMode.Font;
-        AutoSize = true;
+        AutoSize = false;
         AutoSizeMode = AutoSizeMode.GrowAndShrink;
-        ClientSize = new Size(480, 0);
+        ClientSize = new Size(480, 600);
         MinimumSize = new Size(480, 0);
         Controls.Add(tableLayoutMain);
         FormBorderStyle = FormBorderStyle.FixedDialog;

@@ -119,6 +119,7 @@ partial class LoginForm
         this.mainLayout.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
         this.mainLayout.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
         this.mainLayout.AutoSize = true;
+        this.mainLayout.MinimumSize = new System.Drawing.Size(420, 0);
         this.mainLayout.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
         this.mainLayout.TabIndex = 0;
         //
@@ -260,7 +261,7 @@ partial class LoginForm
         // lnkApiKey
         //
         this.lnkApiKey.AutoSize = true;
-        this.lnkApiKey.Dock = System.Windows.Forms.DockStyle.Fill;
+        this.lnkApiKey.Anchor = System.Windows.Forms.AnchorStyles.None;
         this.lnkApiKey.Margin = new System.Windows.Forms.Padding(0, 8, 0, 4);
         this.lnkApiKey.Name = "lnkApiKey";
         this.lnkApiKey.Size = new System.Drawing.Size(340, 15);
@@ -338,7 +339,7 @@ partial class LoginForm
         // lnkAdvanced
         //
         this.lnkAdvanced.AutoSize = true;
-        this.lnkAdvanced.Dock = System.Windows.Forms.DockStyle.Fill;
+        this.lnkAdvanced.Anchor = System.Windows.Forms.AnchorStyles.None;
         this.lnkAdvanced.Font = new System.Drawing.Font("Segoe UI", 7.5F);
         this.lnkAdvanced.ForeColor = System.Drawing.SystemColors.GrayText;
         this.lnkAdvanced.Margin = new System.Windows.Forms.Padding(0, 8, 0, 0);

@@ -353,6 +353,9 @@ public partial class LoginForm : Form
 
         using var updateForm = new UpdateAvailableForm(fakeInfo, GetServerUrl());
         updateForm.ShowDialog(this);
+        // Under Mono the dialog's Application.Exit ends only its own loop, not this window's.
+        if (updateForm.UpdateApplied)
+            Environment.Exit(0);
 
         // After update form closes, allow app to exit
         DialogResult = DialogResult.Cancel;

@@ -198,7 +198,7 @@ namespace GarreNia.Client.WinForms.Forms
             // UploadProgressForm
             //
             AutoScaleDimensions = new SizeF(13F, 32F);
-            AutoScaleMode = AutoScaleMode.Font;
+            AutoScaleMode = AutoScaleMode.None;
             ClientSize = new Size(932, 670);
             Controls.Add(tableLayoutMain);
             Controls.Add(panelLog);

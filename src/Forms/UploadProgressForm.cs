@@ -204,6 +204,8 @@ public partial class UploadProgressForm : Form
                     config.RequireAccessCode,
                     config.AccessPassword,
                     config.MaxDownloads);
+                // UploadService reports cancellation as a CANCELLED result rather than throwing.
+                _cts.Token.ThrowIfCancellationRequested();
 
                 _logService.Debug($"Respuesta upload: Success={result.Success}", "API");
                 if (result.Success && result.Data is not null)
@@ -406,8 +408,9 @@ public partial class UploadProgressForm : Form
 
     private void BtnCancel_Click(object? sender, EventArgs e)
     {
+        // The window closes in StartUpload once the cancelled step has ended and, for a chunked
+        // upload, its session has been dropped on the server.
         _cts?.Cancel();
-        Close();
     }
 
     private void BtnToggleLog_Click(object? sender, EventArgs e)

@@ -121,6 +121,7 @@ namespace GarreNia.Client.WinForms.Forms
             // lblSpeed
             //
             lblSpeed.Anchor = AnchorStyles.Right;
+            lblSpeed.AutoSize = true;
             lblSpeed.Font = new Font("Segoe UI", 9F);
             lblSpeed.Location = new Point(442, 4);
             lblSpeed.Margin = new Padding(6, 0, 6, 0);
@@ -151,7 +152,6 @@ namespace GarreNia.Client.WinForms.Forms
             btnCancel.Anchor = AnchorStyles.None;
             btnCancel.Location = new Point(76, 75);
             btnCancel.Margin = new Padding(6, 8, 6, 8);
-            btnCancel.MinimumSize = new Size(238, 64);
             btnCancel.Name = "btnCancel";
             btnCancel.Size = new Size(282, 64);
             btnCancel.TabIndex = 0;
@@ -163,7 +163,6 @@ namespace GarreNia.Client.WinForms.Forms
             btnToggleLog.Anchor = AnchorStyles.None;
             btnToggleLog.Location = new Point(510, 75);
             btnToggleLog.Margin = new Padding(6, 8, 6, 8);
-            btnToggleLog.MinimumSize = new Size(238, 64);
             btnToggleLog.Name = "btnToggleLog";
             btnToggleLog.Size = new Size(282, 64);
             btnToggleLog.TabIndex = 1;
@@ -198,7 +197,7 @@ namespace GarreNia.Client.WinForms.Forms
             // UploadProgressForm
             //
             AutoScaleDimensions = new SizeF(13F, 32F);
-            AutoScaleMode = AutoScaleMode.None;
+            AutoScaleMode = AutoScaleMode.Font;
             ClientSize = new Size(932, 670);
             Controls.Add(tableLayoutMain);
             Controls.Add(panelLog);

@@ -130,11 +130,12 @@ public class UploadTests : IDisposable
         _uploads.Dispose();
         _server.Dispose();
     }
+}
 
-    private sealed class SyncProgress(Action<UploadProgress> report) : IProgress<UploadProgress>
-    {
-        public void Report(UploadProgress value) => report(value);
-    }
+/// <summary>Reports on the caller's thread, so a test sees every report before the call returns.</summary>
+internal sealed class SyncProgress(Action<UploadProgress> report) : IProgress<UploadProgress>
+{
+    public void Report(UploadProgress value) => report(value);
 }
 
 public class UploadRuleTests
@@ -164,7 +165,7 @@ public class UploadRuleTests
     public void ProgressStreamReachesTotalBytes()
     {
         UploadProgress? last = null;
-        var progress = new Progress(p => last = p);
+        var progress = new SyncProgress(p => last = p);
         using var stream = new ProgressStream(new MemoryStream(new byte[300_000]), 300_000, progress);
 
         stream.CopyTo(Stream.Null);
@@ -198,10 +199,5 @@ public class UploadRuleTests
         }
 
         Assert.Equal(new List<LogLevel> { LogLevel.Error, LogLevel.Warning }, seen);
-    }
-
-    private sealed class Progress(Action<UploadProgress> report) : IProgress<UploadProgress>
-    {
-        public void Report(UploadProgress value) => report(value);
     }
 }

@@ -26,7 +26,7 @@ static class Program
         if (LogService.Instance.CurrentLevel != LogLevel.Off)
         {
             LogService.Instance.Info("GarreNia Client started", "Main");
-            LogService.Instance.Info($"Arguments: {string.Join(", ", args)}", "Main");
+            LogService.Instance.Info($"Arguments: {string.Join(", ", args.Select(a => a.Split('?')[0]))}", "Main");
             LogService.Instance.Info($"Log level: {config.LogLevel}", "Main");
         }
         
@@ -138,6 +138,7 @@ static class Program
     /// <summary>
     /// Handle garrenia:// protocol URL
     /// Format: garrenia://setup?token=&lt;TOKEN&gt;&amp;server=&lt;SERVER_URL&gt;[&amp;tenant=&lt;TENANT_OID&gt;]
+    /// The `server` parameter counts only in developer mode (GARRENIA_DEV_MODE=1).
     /// The optional `tenant` parameter pins subsequent requests to a chosen tenant.
     /// </summary>
     private static void HandleProtocolUrl(string url, ConfigService configService)
@@ -169,8 +170,8 @@ static class Program
                     return;
                 }
 
-                // Default to the hosted server if no server specified
-                if (string.IsNullOrEmpty(server))
+                // The hosted server, unless developer mode lets the link name another
+                if (string.IsNullOrEmpty(server) || !AppConfig.IsDeveloperMode)
                 {
                     server = "https://app.garrenia.example";
                 }

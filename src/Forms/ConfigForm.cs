@@ -285,7 +285,7 @@ public partial class ConfigForm : Form
         }
 
         // Create config
-        string serverUrl = txtServerUrl.Visible
+        string serverUrl = txtServerUrl.Visible || !string.IsNullOrWhiteSpace(txtServerUrl.Text)
             ? txtServerUrl.Text.Trim()
             : "https://app.garrenia.example";
 

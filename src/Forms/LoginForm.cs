@@ -175,7 +175,8 @@ public partial class LoginForm : Form
         {
             // The async handler returns at its first await, so Enter is marked handled right away,
             // without waiting for the sign-in to finish.
-            BtnSignIn_Click(sender, e);
+            if (btnSignIn.Enabled)
+                BtnSignIn_Click(sender, e);
             e.Handled = true;
             e.SuppressKeyPress = true;
         }
@@ -264,7 +265,8 @@ public partial class LoginForm : Form
         if (e.KeyCode == Keys.Enter)
         {
             // Like the password field, Enter here starts the connect handler without awaiting it.
-            BtnConnect_Click(sender, e);
+            if (btnConnect.Enabled)
+                BtnConnect_Click(sender, e);
             e.Handled = true;
             e.SuppressKeyPress = true;
         }

@@ -76,11 +76,22 @@ public static class CompressionService
         var buffer = new byte[BufferSize];
         int bytesRead;
 
-        while ((bytesRead = await inputStream.ReadAsync(buffer, 0, buffer.Length, cancellationToken)) > 0)
+        try
         {
-            await compressionStream.WriteAsync(buffer, 0, bytesRead, cancellationToken);
-            bytesProcessed += bytesRead;
-            progress?.Report(new CompressionProgress { BytesProcessed = bytesProcessed, TotalBytes = totalBytes });
+            while ((bytesRead = await inputStream.ReadAsync(buffer, 0, buffer.Length, cancellationToken)) > 0)
+            {
+                await compressionStream.WriteAsync(buffer, 0, bytesRead, cancellationToken);
+                bytesProcessed += bytesRead;
+                progress?.Report(new CompressionProgress { BytesProcessed = bytesProcessed, TotalBytes = totalBytes });
+            }
+        }
+        catch
+        {
+            // A cancelled or failed compression leaves no partial file behind.
+            try { compressionStream.Dispose(); } catch { }
+            outputStream.Dispose();
+            File.Delete(tempPath);
+            throw;
         }
 
         return tempPath;

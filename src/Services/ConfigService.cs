@@ -33,9 +33,10 @@ public class ConfigService
                 return JsonSerializer.Deserialize<AppConfig>(json, JsonOptions) ?? new AppConfig();
             }
         }
-        catch
+        catch (JsonException)
         {
-            // Return default config on error
+            // Content that does not parse gives the default config; a read error goes to the
+            // caller, so that no caller saves the defaults over the stored settings.
         }
         
         return new AppConfig();

@@ -67,7 +67,7 @@ public class OAuthListenerService : IDisposable
             var user = query["user"];
 
             // Send success/error HTML response
-            var html = apiKey != null ? GetSuccessHtml() : GetErrorHtml(query["error"] ?? "Unknown error");
+            var html = !string.IsNullOrEmpty(apiKey) ? GetSuccessHtml() : GetErrorHtml(query["error"] ?? "Unknown error");
             var buffer = Encoding.UTF8.GetBytes(html);
             context.Response.ContentType = "text/html; charset=utf-8";
             context.Response.ContentLength64 = buffer.Length;

@@ -69,7 +69,7 @@ public class UpdateService : IDisposable
                 };
             }
 
-            return new UpdateCheckResult { Success = true, UpdateAvailable = false };
+            return new UpdateCheckResult { Success = result?.Success == true, UpdateAvailable = false };
         }
         catch (TaskCanceledException)
         {

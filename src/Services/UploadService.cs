@@ -359,6 +359,7 @@ public class UploadService : IDisposable
                             if (attempt == MaxChunkRetries)
                             {
                                 var chunkResult = JsonSerializer.Deserialize<ApiResponse<object>>(chunkJson, _jsonOptions);
+                                await CancelSessionAsync(baseUrl, apiKey, sessionId);
                                 return new ApiResponse<UploadResult>
                                 {
                                     Success = false,

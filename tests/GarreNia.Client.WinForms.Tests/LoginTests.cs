@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using GarreNia.Client.WinForms.Services;
 using GarreNiaServer;
 
@@ -88,4 +89,71 @@ public class LoginTests : IDisposable
         _login.Dispose();
         _server.Dispose();
     }
+}
+
+/// <summary>The setup link as a user runs it: GarreNia.exe started with the link, logging on.</summary>
+public class SetupLinkTests : IDisposable
+{
+    private readonly StubServer _server = TestSupport.StartServer();
+    private readonly string _home = TestSupport.TempFolder();
+
+    private string SavedConfig => File.ReadAllText(Path.Combine(_home, ".config", "GarreNia", "config.json"));
+
+    private string LogText
+    {
+        get
+        {
+            var logs = Path.Combine(_home, "GarreNia", "logs");
+            return Directory.Exists(logs) ? string.Concat(Directory.GetFiles(logs).Select(File.ReadAllText)) : "";
+        }
+    }
+
+    /// <summary>Runs the client on the link until <paramref name="done"/> holds or it exits, then ends it.</summary>
+    private void RunClient(string link, bool developerMode, Func<bool> done)
+    {
+        Directory.CreateDirectory(Path.Combine(_home, ".config", "GarreNia"));
+        File.WriteAllText(Path.Combine(_home, ".config", "GarreNia", "config.json"), "{\"logLevel\": 4}");
+        File.WriteAllText(Path.Combine(_home, "GarreNia.lnk"), ""); // the Send To shortcut exists
+        var start = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GarreNia.exe")}\" \"{link}\"")
+        {
+            UseShellExecute = false,
+            WorkingDirectory = _home
+        };
+        start.EnvironmentVariables["HOME"] = _home;
+        start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(_home, ".config");
+        start.EnvironmentVariables["TMPDIR"] = _home;
+        start.EnvironmentVariables["GARRENIA_DEV_MODE"] = developerMode ? "1" : "0";
+
+        using var client = Process.Start(start)!;
+        var deadline = DateTime.UtcNow.AddSeconds(60);
+        while (!client.HasExited && DateTime.UtcNow < deadline && !done())
+            Thread.Sleep(200);
+        if (!client.HasExited)
+            client.Kill();
+        client.WaitForExit();
+    }
+
+    [Fact]
+    public void SetupLinkSavesTheKeyAndLogsNoToken()
+    {
+        RunClient($"garrenia://setup?token=setup-alice-1&server={_server.BaseUrl}", true, () => SavedConfig.Contains("fld_"));
+
+        Assert.Contains($"\"serverUrl\": \"{_server.BaseUrl}\"", SavedConfig);
+        Assert.Contains("\"apiKey\": \"fld_", SavedConfig);
+        Assert.Contains("Handling protocol URL: garrenia://setup", LogText);
+        Assert.DoesNotContain("setup-alice-1", LogText);
+    }
+
+    [Fact]
+    public async Task SetupLinkOutsideDeveloperModeSendsTheTokenOnlyToTheHostedServer()
+    {
+        RunClient($"garrenia://setup?token=setup-alice-1&server={_server.BaseUrl}", false,
+            () => LogText.Contains("Response:") || LogText.Contains("Setup token exchange failed"));
+
+        Assert.Contains("POST https://app.garrenia.example/api/setup", LogText);
+        using var login = new LoginService();
+        Assert.True((await login.ExchangeSetupTokenAsync(_server.BaseUrl, "setup-alice-1")).Success);
+    }
+
+    public void Dispose() => _server.Dispose();
 }

@@ -65,4 +65,17 @@ public class ConfigServiceTests
         service.Save(new AppConfig { ServerUrl = "http://127.0.0.1:5080", ApiKey = "fld_key" });
         Assert.True(service.ConfigExists());
     }
+
+    [Fact]
+    public void LanguageSwitchWhileTheFileCannotBeReadKeepsTheStoredKey()
+    {
+        var service = new ConfigService();
+        service.Save(new AppConfig { ServerUrl = "http://127.0.0.1:5080", ApiKey = "fld_key" });
+
+        // A reader that shares no reads, as another program may hold the file: Load fails, Save would not.
+        using (new FileStream(ConfigService.GetConfigPath(), FileMode.Open, FileAccess.Read, FileShare.Write))
+            LocalizationService.Instance.SetLanguage("en");
+
+        Assert.Equal("fld_key", service.Load().ApiKey);
+    }
 }

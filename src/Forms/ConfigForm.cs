@@ -123,7 +123,7 @@ public partial class ConfigForm : Form
         cmbLogLevel.Items.Clear();
         cmbLogLevel.Items.AddRange(new object[]
         {
-            loc.GetString("Forms.ConfigForm.LogLevelDisabled"), // 0 - None
+            loc.GetString("Forms.ConfigForm.LogLevelDisabled"), // 0 - Off
             loc.GetString("Forms.ConfigForm.LogLevelError"), // 1 - Error
             loc.GetString("Forms.ConfigForm.LogLevelWarning"), // 2 - Warning
             loc.GetString("Forms.ConfigForm.LogLevelInfo"), // 3 - Info

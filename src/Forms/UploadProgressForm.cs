@@ -38,7 +38,7 @@ public partial class UploadProgressForm : Form
         InitializeComponent();
         this.Icon = AppResources.AppIcon;
         lblFileName.Text = Path.GetFileName(_filePath);
-        // With logging set to None there is nothing to show, so the toggle is hidden.
+        // With logging set to Off there is nothing to show, so the toggle is hidden.
         btnToggleLog.Visible = _logService.CurrentLevel != LogLevel.Off;
         
         // Subscribe to log events

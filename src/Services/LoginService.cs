@@ -272,7 +272,7 @@ public class LoginResult
     /// <summary>Display name of the user.</summary>
     public string? UserName { get; set; }
 
-    /// <summary>Error code on failure (CLIENT_TOO_OLD, INVALID_TOKEN, etc.).</summary>
+    /// <summary>Error code on failure (CLIENT_OUTDATED, INVALID_TOKEN, etc.).</summary>
     public string? ErrorCode { get; set; }
 
     /// <summary>Human-readable error message on failure.</summary>

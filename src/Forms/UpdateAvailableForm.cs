@@ -40,7 +40,7 @@ public class UpdateAvailableForm : Form
         progressBar.Visible = false;
         lblProgress.Visible = false;
 
-        // Для критических обновлений скрываем кнопки отложить и пропустить версию
+        // A critical update hides the Remind later and Skip version buttons
         if (_updateInfo.IsCritical)
         {
             btnRemindLater.Visible = false;
@@ -126,14 +126,14 @@ public class UpdateAvailableForm : Form
 
     private void BtnRemindLater_Click(object? sender, EventArgs e)
     {
-        DialogResult = DialogResult.Retry; // "Retry" = отложить до следующего запуска
+        DialogResult = DialogResult.Retry; // "Retry" = remind later
         Close();
     }
 
     private void BtnSkipVersion_Click(object? sender, EventArgs e)
     {
         UserSkippedVersion = true;
-        DialogResult = DialogResult.Ignore; // "Ignore" = пропустить эту версию
+        DialogResult = DialogResult.Ignore; // "Ignore" = skip this version
         Close();
     }
 
